@@ -56,7 +56,7 @@ namespace Evnoren.App
             m_Page.SetOrientationLock((s3eSurfaceOrientationLockEnum)orientationLock);      
         }
 
-        public Win8PageOrientation GetOrientation() { return m_Page.Orientation;}
+        public Win8PageOrientation GetOrientation() { return (Win8PageOrientation)m_Page.Orientation;}
        
     }
 

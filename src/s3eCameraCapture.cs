@@ -7,7 +7,6 @@ using s3e_native;
 using System.Threading.Tasks;
 using System.IO.IsolatedStorage;
 using System.IO;
-using System.Windows.Resources;
 using System.Windows.Media;
 using Microsoft.Xna.Framework.Media;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Globalization;
 
-using Windows.System.Profile;
-using Windows.ApplicationModel;
 
 using Microsoft.Phone.Net.NetworkInformation;
 using Microsoft.Phone.Info;

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
-using System.Windows.Resources;
 using System.Windows.Controls;
 using s3e_native;
 using System.IO.IsolatedStorage;

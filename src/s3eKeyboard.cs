@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 
-using Windows.Phone.Devices.Notification;
 
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Info;

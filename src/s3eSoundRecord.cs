@@ -12,7 +12,6 @@ using System.Windows.Threading;
 
 using s3e_native;
 
-using System.Windows.Browser;
 
 
 using Microsoft.Phone.Controls;

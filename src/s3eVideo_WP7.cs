@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 // WP7 specific libs
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 
 using System.Windows;
 using System.Windows.Controls;

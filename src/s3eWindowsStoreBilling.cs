@@ -5,13 +5,11 @@ using System.Linq;
 
 // WP7 specific libs
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 
 using System.Windows;
 using System.Windows.Controls;
 
 
-using System.Net.Browser;
 
 using Microsoft.Xna.Framework.Media;
 
