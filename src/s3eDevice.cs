@@ -110,7 +110,7 @@ namespace Evnoren.App
 
 				case 30: // iVRAM
 					// Memory still available to the app before its limit, in kilobytes.
-					return (int)(DeviceStatus.ApplicationMemoryUsageLimit - DeviceStatus.ApplicationCurrentMemoryUsage)/1024;
+					return (int)((DeviceStatus.ApplicationMemoryUsageLimit - DeviceStatus.ApplicationCurrentMemoryUsage)/1024);
 
 				case 28: // S3E_DEVICE_NUM_CPU_CORES
 					return Environment.ProcessorCount;

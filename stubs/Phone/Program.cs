@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Runtime.Loader;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -30,6 +31,7 @@ namespace Phone
     {
         private static readonly Dispatcher UI = Dispatcher.UI;
         private static readonly string Install = AppContext.BaseDirectory;
+        private static Task s_Call = Task.CompletedTask;
 
         public static int Main()
         {
@@ -45,7 +47,8 @@ namespace Phone
                 {
                     Console.WriteLine("phone: cannot do '" + line + "': " + e.Message);
                 }
-                // Lets the UI work that the line queued run before the next line.
+                // Lets the engine call return (or wait for the user), and the UI work queued so far run, before the next line.
+                s_Call.Wait(500);
                 UI.Invoke(() => { });
             }
             UI.Invoke(() => PhoneApplicationService.Current.Close());
@@ -199,7 +202,7 @@ namespace Phone
                     args[i] = Convert.ChangeType(words[next++], type, System.Globalization.CultureInfo.InvariantCulture);
             }
             string head = words[0] + "." + method.Name;
-            Engine.Run(() =>
+            s_Call = Engine.Run(() =>
             {
                 try
                 {
@@ -209,11 +212,12 @@ namespace Phone
                         if (parameters[i].IsOut || args[i] is CProductReceiptDataRT)
                             Console.WriteLine("  " + parameters[i].Name + " = " + Show(args[i]));
                 }
-                catch (TargetInvocationException e)
+                catch (Exception e)
                 {
-                    Console.WriteLine(head + " threw " + e.InnerException.GetType().Name + ": " + e.InnerException.Message);
+                    Exception thrown = (e as TargetInvocationException)?.InnerException ?? e;
+                    Console.WriteLine(head + " threw " + thrown.GetType().Name + ": " + thrown.Message);
                 }
-            }).Wait(500);
+            });
         }
 
         private static string Show(object value) =>

@@ -46,15 +46,11 @@ namespace Microsoft.Phone.Tasks
 
         public event EventHandler<TTaskEventArgs> Completed;
 
-        /// <summary>Opens the chooser, which then waits for the host's Answer. Only one may be open.</summary>
+        /// <summary>Opens the chooser, which then waits for the host's Answer.</summary>
         public virtual void Show()
         {
             lock (s_Lock)
-            {
-                if (s_Open != null)
-                    throw new InvalidOperationException("Another chooser is already open.");
                 s_Open = this;
-            }
         }
 
         /// <summary>

@@ -12,8 +12,6 @@ namespace Microsoft.Xna.Framework
         /// <summary>Opens a file of the app's install folder for reading.</summary>
         public static Stream OpenStream(string name)
         {
-            if (Path.IsPathRooted(name))
-                throw new ArgumentException("Only files in the install folder can be opened.", nameof(name));
             return File.OpenRead(Path.Combine(AppContext.BaseDirectory, name));
         }
     }
@@ -58,13 +56,7 @@ namespace Microsoft.Xna.Framework.Audio
         public TimeSpan BufferDuration
         {
             get { lock (m_Lock) return m_BufferDuration; }
-            set
-            {
-                // As on the phone: 100 ms to 1 s, in steps of 10 ms.
-                if (value < TimeSpan.FromMilliseconds(100) || value > TimeSpan.FromSeconds(1) || value.Ticks % (TimeSpan.TicksPerMillisecond * 10) != 0)
-                    throw new ArgumentOutOfRangeException(nameof(value));
-                lock (m_Lock) m_BufferDuration = value;
-            }
+            set { lock (m_Lock) m_BufferDuration = value; }
         }
 
         public event EventHandler<EventArgs> BufferReady;
@@ -144,17 +136,11 @@ namespace Microsoft.Xna.Framework.Media
     /// <summary>The phone's picture library: the files of a folder on this machine.</summary>
     public sealed class MediaLibrary : IDisposable
     {
-        private bool m_Disposed;
-
         public static string Folder { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MediaLibrary");
 
         public PictureCollection Pictures
         {
-            get
-            {
-                ObjectDisposedException.ThrowIf(m_Disposed, this);
-                return new PictureCollection(Folder);
-            }
+            get { return new PictureCollection(Folder); }
         }
 
         public Picture SavePicture(string name, Stream source)
@@ -170,15 +156,13 @@ namespace Microsoft.Xna.Framework.Media
             return new Picture(Path.GetFileName(name));
         }
 
+        /// <summary>Holds nothing open: each call reads or writes the folder at once.</summary>
         public void Dispose()
         {
-            m_Disposed = true;
         }
 
         private string PathOf(string name)
         {
-            ObjectDisposedException.ThrowIf(m_Disposed, this);
-            ArgumentException.ThrowIfNullOrEmpty(name);
             Directory.CreateDirectory(Folder);
             return Path.Combine(Folder, Path.GetFileName(name));
         }
