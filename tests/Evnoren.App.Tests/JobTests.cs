@@ -23,10 +23,12 @@ namespace Evnoren.App.Tests
             File.Copy(Path.Combine(AppContext.BaseDirectory, "XManaged.dll"), Path.Combine(install, "XManaged.dll"));
             string manifest = Path.Combine(install, "AppManifest.xaml");
             File.WriteAllText(manifest, File.ReadAllText(manifest).Replace("<Deployment.Parts>",
-                "<Deployment.Parts><AssemblyPart x:Name=\"YManaged\" Source=\"YManaged.dll\"/><AssemblyPart x:Name=\"XManaged\" Source=\"XManaged.dll\"/>"));
+                "<Deployment.Parts><AssemblyPart x:Name=\"YManaged\" Source=\"YManaged.dll\"/><AssemblyPart x:Name=\"XManaged\" Source=\"XManaged.dll\"/><AssemblyPart x:Name=\"XManaged\"/>"));
 
-            Phone.Shows(Phone.Run("Renderer GetWidth", install: install),
-                "phone: message box: Assembly 'YManaged' failed to load!", "XManaged registers XManaged: True, s3eDevice: False", "Renderer.GetWidth -> 768");
+            string o = Phone.Run("Renderer GetWidth", install: install);
+            Phone.Shows(o, "phone: message box: Assembly 'YManaged' failed to load!", "XManaged registers s3eDevice: False",
+                "XManaged registers s3eDevice: False", "phone: message box: Class 'XManaged.XManaged' can't register itself!", "Renderer.GetWidth -> 768");
+            Assert.Single(o.Split('\n'), l => l.Contains("can't register itself"));
         }
 
         [Fact]

@@ -7,8 +7,8 @@ namespace XManaged
     {
         public bool ExtRegister(IS3EAPIManager apiManager, object mainPage)
         {
-            Console.WriteLine("XManaged registers XManaged: " + apiManager.RegisterManagedAPI("XManaged", this) + ", s3eDevice: " + apiManager.RegisterManagedAPI("s3eDevice", this));
-            return true;
+            Console.WriteLine("XManaged registers s3eDevice: " + apiManager.RegisterManagedAPI("s3eDevice", this));
+            return apiManager.RegisterManagedAPI("XManaged", this);
         }
     }
 }
