@@ -49,7 +49,7 @@ namespace Phone
                 }
                 // Lets the engine call return (or wait for the user), and the UI work queued so far run, before the next line.
                 s_Call.Wait(500);
-                UI.Invoke(() => { });
+                UI.Settle();
             }
             UI.Invoke(() => PhoneApplicationService.Current.Close());
             return 0;

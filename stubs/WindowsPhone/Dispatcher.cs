@@ -11,6 +11,7 @@ namespace System.Windows.Threading
 
         private readonly BlockingCollection<Action> m_Queue = new BlockingCollection<Action>();
         private readonly Thread m_Thread;
+        private int m_Pending;
 
         private Dispatcher()
         {
@@ -20,6 +21,7 @@ namespace System.Windows.Threading
 
         public void BeginInvoke(Action a)
         {
+            Interlocked.Increment(ref m_Pending);
             m_Queue.Add(a);
         }
 
@@ -36,6 +38,13 @@ namespace System.Windows.Threading
             done.Wait();
         }
 
+        /// <summary>Waits until the UI thread has run what is queued, and what that queued in turn (the phone host's use).</summary>
+        public void Settle()
+        {
+            while (Volatile.Read(ref m_Pending) > 0)
+                Thread.Sleep(1);
+        }
+
         private void Loop()
         {
             foreach (Action a in m_Queue.GetConsumingEnumerable())
@@ -43,6 +52,7 @@ namespace System.Windows.Threading
                 try
                 {
                     a();
+                    Interlocked.Decrement(ref m_Pending);
                 }
                 catch (Exception e)
                 {

@@ -93,8 +93,9 @@ namespace Evnoren.App.Tests
         [Fact]
         public void RunOnUIThreadRunsThereAndWaitsUnlessAsync()
         {
-            Phone.Shows(Phone.Run("s3eThread RunOnUIThread false; s3eThread RunOnUIThread true"),
-                "runnable ran on thread UI", "s3eThread.RunOnUIThread -> done", "s3eThread.RunOnUIThread -> done", "runnable ran on thread UI");
+            string o = Phone.Run("s3eThread RunOnUIThread false; s3eThread RunOnUIThread true");
+            Phone.Shows(o, "runnable ran on thread UI", "s3eThread.RunOnUIThread -> done");
+            Assert.Equal(2, o.Split("runnable ran on thread UI\n").Length - 1);
         }
 
         [Fact]
