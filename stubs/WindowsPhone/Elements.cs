@@ -70,7 +70,9 @@ namespace System.Windows
         public double ActualHeight => double.IsNaN(Height) ? Application.Current.Host.Content.ActualHeight : Height;
 
         public event RoutedEventHandler Loaded;
+#pragma warning disable CS0067 // the page is never navigated away from here
         public event RoutedEventHandler Unloaded;
+#pragma warning restore CS0067
 
         public object FindName(string name) => Tree(this).OfType<FrameworkElement>().FirstOrDefault(e => e.Name == name);
 
