@@ -161,15 +161,14 @@ namespace System.Windows.Controls
             Key key = c == '\n' ? Key.Enter : c == '\b' ? Key.Back : c == ' ' ? Key.Space
                 : up >= 'A' && up <= 'Z' ? Key.A + (up - 'A') : c >= '0' && c <= '9' ? Key.D0 + (c - '0') : Key.Unknown;
             RaiseKey(true, new KeyEventArgs { Key = key, PlatformKeyCode = up });
-            Edit(c);
+            if (this is TextBox box)
+                box.Text = Edit(box.Text, c, box.AcceptsReturn);
+            else if (this is PasswordBox password)
+                password.Password = Edit(password.Password, c, false);
             RaiseKey(false, new KeyEventArgs { Key = key, PlatformKeyCode = up });
         }
 
-        protected virtual void Edit(char c)
-        {
-        }
-
-        internal static string Edit(string text, char c, bool acceptsReturn) =>
+        private static string Edit(string text, char c, bool acceptsReturn) =>
             c == '\b' ? (text.Length > 0 ? text.Substring(0, text.Length - 1) : text) : c == '\n' ? (acceptsReturn ? text + "\r" : text) : text + c;
     }
 
@@ -204,15 +203,11 @@ namespace System.Windows.Controls
         public string Text { get; set; } = "";
         public bool AcceptsReturn { get; set; }
         public InputScope InputScope { get; set; }
-
-        protected override void Edit(char c) => Text = Edit(Text, c, AcceptsReturn);
     }
 
     public class PasswordBox : Control
     {
         public string Password { get; set; } = "";
-
-        protected override void Edit(char c) => Password = Edit(Password, c, false);
     }
 
     public class Image : FrameworkElement

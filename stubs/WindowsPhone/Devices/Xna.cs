@@ -136,11 +136,17 @@ namespace Microsoft.Xna.Framework.Media
     /// <summary>The phone's picture library: the files of a folder on this machine.</summary>
     public sealed class MediaLibrary : IDisposable
     {
+        private bool m_Disposed;
+
         public static string Folder { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MediaLibrary");
 
         public PictureCollection Pictures
         {
-            get { return new PictureCollection(Folder); }
+            get
+            {
+                ObjectDisposedException.ThrowIf(m_Disposed, this);
+                return new PictureCollection(Folder);
+            }
         }
 
         public Picture SavePicture(string name, Stream source)
@@ -156,13 +162,14 @@ namespace Microsoft.Xna.Framework.Media
             return new Picture(Path.GetFileName(name));
         }
 
-        /// <summary>Holds nothing open: each call reads or writes the folder at once.</summary>
         public void Dispose()
         {
+            m_Disposed = true;
         }
 
         private string PathOf(string name)
         {
+            ObjectDisposedException.ThrowIf(m_Disposed, this);
             Directory.CreateDirectory(Folder);
             return Path.Combine(Folder, Path.GetFileName(name));
         }
