@@ -63,7 +63,10 @@ namespace Phone
             var parts = manifest.Elements().Where(e => e.Name.LocalName == "Deployment.Parts").Elements()
                 .Select(p => p.Attributes().FirstOrDefault(a => a.Name.LocalName == "Name")?.Value).Where(n => n != null).ToList();
             AssemblyLoadContext.Default.Resolving += (context, name) =>
-                parts.Contains(name.Name) && File.Exists(Path.Combine(Install, name.Name + ".dll")) ? context.LoadFromAssemblyPath(Path.Combine(Install, name.Name + ".dll")) : null;
+            {
+                string file = Path.Combine(Install, name.Name + ".dll");
+                return parts.Contains(name.Name) && File.Exists(file) ? context.LoadFromAssemblyPath(file) : null;
+            };
             string page = (string)XDocument.Load(Path.Combine(Install, "WMAppManifest.xml")).Descendants("DefaultTask").First().Attribute("NavigationPage");
             UI.Invoke(() =>
             {

@@ -10,13 +10,11 @@ namespace System.Windows.Threading
         public static readonly Dispatcher UI = new Dispatcher();
 
         private readonly BlockingCollection<Action> m_Queue = new BlockingCollection<Action>();
-        private readonly Thread m_Thread;
         private int m_Pending;
 
         private Dispatcher()
         {
-            m_Thread = new Thread(Loop) { Name = "UI", IsBackground = true };
-            m_Thread.Start();
+            new Thread(Loop) { Name = "UI", IsBackground = true }.Start();
         }
 
         public void BeginInvoke(Action a)
@@ -28,11 +26,6 @@ namespace System.Windows.Threading
         /// <summary>Runs the action on the UI thread and waits for it (the phone host's use).</summary>
         public void Invoke(Action a)
         {
-            if (Thread.CurrentThread == m_Thread)
-            {
-                a();
-                return;
-            }
             var done = new ManualResetEventSlim();
             BeginInvoke(() => { try { a(); } finally { done.Set(); } });
             done.Wait();

@@ -79,7 +79,6 @@ namespace Microsoft.Devices
         /// <summary>Shows the camera in the brush; the camera starts and raises Initialized from another thread.</summary>
         public static void SetSource(this VideoBrush brush, Camera camera)
         {
-            ArgumentNullException.ThrowIfNull(camera);
             brush.Source = camera;
             camera.Start();
         }
