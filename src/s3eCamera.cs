@@ -173,6 +173,11 @@ namespace Evnoren.App
             // thread, so the work is marshalled there.
             m_MainPage.Dispatcher.BeginInvoke(() =>
             {
+                if (!e.Succeeded)
+                {
+                    cameraInitializedTask.SetResult(false);
+                    return;
+                }
                 dispatcherTimer = new DispatcherTimer();
                 dispatcherTimer.Interval = TimeSpan.FromMilliseconds(33); // Camera supports preview frame at 30fps, 33ms interval
                 dispatcherTimer.Tick += new EventHandler(GetPreviewFrame);
@@ -253,8 +258,10 @@ namespace Evnoren.App
             // Returns 0 on success and 1 on failure.
             int result = cameraInitializedTask.Task.Result ? 0 : 1;
             cameraInitializedTask = null;
-            // Set even when startup failed, so a later stop still runs its cleanup.
+            // Set even when startup failed, so that stop releases what the failed start made.
             isCameraStarted = true;
+            if (result != 0)
+                s3eCameraStop_managed();
             return result;
         }
 
@@ -263,8 +270,10 @@ namespace Evnoren.App
         {
             if (!isCameraStarted)
                 return 0;
-            // Disposed on the calling thread before the UI cleanup is queued.
-            camera.Dispose();
+            // Disposed on the calling thread before the UI cleanup is queued. It is null when
+            // creating it failed.
+            if (camera != null)
+                camera.Dispose();
             TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
             this.m_MainPage.Dispatcher.BeginInvoke(() =>
             {
@@ -278,7 +287,8 @@ namespace Evnoren.App
                 canvas.Background = null;
                 canvas = null;
                 videoBrush = null;
-                camera.Initialized -= OnCameraInitialised;
+                if (camera != null)
+                    camera.Initialized -= OnCameraInitialised;
                 camera = null;
                 previewBuffer = null;
                 isCameraStarted = false;

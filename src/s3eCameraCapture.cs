@@ -114,9 +114,13 @@ namespace Evnoren.App
 
             try
             {
-                // A single Read is used, and the number of bytes actually read is not checked.
-                e.ChosenPhoto.Read(m_FileBuffer, 0, m_FileBuffer.Length);
-                cameraCaptureTaskResult.SetResult(true);
+                // Read may return fewer bytes than asked for, so it is called until the buffer is full.
+                int offset = 0, bytesRead = -1;
+                while (offset < m_FileBuffer.Length && (bytesRead = e.ChosenPhoto.Read(m_FileBuffer, offset, m_FileBuffer.Length - offset)) > 0)
+                {
+                    offset += bytesRead;
+                }
+                cameraCaptureTaskResult.SetResult(offset == m_FileBuffer.Length);
             }
             catch
             {
@@ -154,10 +158,14 @@ namespace Evnoren.App
         {
             if (cameraCaptureTask == null)
             {
+                // Waits for the UI thread, so a capture straight afterwards finds the task.
+                TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
                 this.m_MainPage.Dispatcher.BeginInvoke(() =>
                 {
                     cameraCaptureTask = new CameraCaptureTask();
+                    tcs.SetResult(true);
                 });
+                tcs.Task.Wait();
             }
         }
 
@@ -165,10 +173,14 @@ namespace Evnoren.App
         {
             if (cameraCaptureTask != null)
             {
+                // Waits for the UI thread, so an Init straight afterwards creates a new task.
+                TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
                 this.m_MainPage.Dispatcher.BeginInvoke(() =>
                 {
                     cameraCaptureTask = null;
+                    tcs.SetResult(true);
                 });
+                tcs.Task.Wait();
             }
         }
 

@@ -63,18 +63,21 @@ namespace Evnoren.App
         }
 
         /// <summary>
-        /// The task is created on the UI thread through the dispatcher, so it may still be null
-        /// just after this returns.
+        /// The task is created on the UI thread through the dispatcher; this waits for it, so a
+        /// pick straight afterwards finds it.
         /// </summary>
         public void s3eImagePickerInit_managed()
         {
             // Only create photo chooser task once. This is to avoid the camera restarting under a fast-polling app
             if (m_photoChooserTask == null)
             {
+                TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
                 m_MainPage.Dispatcher.BeginInvoke(() =>
                 {
                     m_photoChooserTask = new PhotoChooserTask();
+                    tcs.SetResult(true);
                 });
+                tcs.Task.Wait();
             }
         }
 
@@ -82,10 +85,14 @@ namespace Evnoren.App
         {
             if (m_photoChooserTask != null)
             {
+                // Waits for the UI thread, so an Init straight afterwards creates a new task.
+                TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
                 m_MainPage.Dispatcher.BeginInvoke(() =>
                 {
                     m_photoChooserTask = null;
+                    tcs.SetResult(true);
                 });
+                tcs.Task.Wait();
             }
         }
 
@@ -190,8 +197,15 @@ namespace Evnoren.App
                     // array.
                     byte[] imageBuffer = new byte[e.ChosenPhoto.Length];
                     string strImageName = "";
-                    // A single Read is used and its return value is not checked.
-                    e.ChosenPhoto.Read(imageBuffer, 0, (int)e.ChosenPhoto.Length);
+                    // Read may return fewer bytes than asked for, so it is called until the buffer
+                    // is full; a photo that ends early is an error.
+                    int offset = 0, bytesRead = -1;
+                    while (offset < imageBuffer.Length && (bytesRead = e.ChosenPhoto.Read(imageBuffer, offset, imageBuffer.Length - offset)) > 0)
+                    {
+                        offset += bytesRead;
+                    }
+                    if (offset < imageBuffer.Length)
+                        throw new EndOfStreamException();
                     m_Native.AddResult(m_Native.CalcFormat(e.OriginalFileName), imageBuffer, strImageName);
                     m_photoChooserTaskResult.SetResult(S3E_IMAGEPICKER_ERR_NONE);
                 }

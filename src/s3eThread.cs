@@ -43,14 +43,27 @@ namespace Evnoren.App
             if (m_Page == null)
                 return;
 
+            // Already on the UI thread: a queued runnable could not run while this call waits for it.
+            if (!async && m_Page.Dispatcher.CheckAccess())
+            {
+                runnable.Run();
+                return;
+            }
+
             var tcs = new TaskCompletionSource<int>();
 
             m_Page.Dispatcher.BeginInvoke(() =>
             {
-                runnable.Run();
-                if (!async)
+                try
                 {
-                    tcs.SetResult(Convert.ToInt32(1));
+                    runnable.Run();
+                }
+                finally
+                {
+                    if (!async)
+                    {
+                        tcs.SetResult(Convert.ToInt32(1));
+                    }
                 }
             });
 

@@ -105,7 +105,11 @@ namespace Evnoren.App
                 return;
 
             if (add)
-                ((Grid)m_Page.Content).Children.Add(m_Canvas);
+            {
+                // A second Play or PlayJPEG draws on the canvas that is already shown.
+                if (!((Grid)m_Page.Content).Children.Contains(m_Canvas))
+                    ((Grid)m_Page.Content).Children.Add(m_Canvas);
+            }
             else
                 ((Grid)m_Page.Content).Children.Remove(m_Canvas);
         }
@@ -155,6 +159,13 @@ namespace Evnoren.App
                     m_Canvas = new Canvas();
 
                 UpdateMainLayout(true);
+
+                // Clear out a video that is still playing
+                if (media != null)
+                {
+                    m_Canvas.Children.Remove(media);
+                    media.Video = null;
+                }
 
                 // Add new
                 media = new VideoElement();

@@ -10,12 +10,17 @@ namespace System.Windows.Threading
         public static readonly Dispatcher UI = new Dispatcher();
 
         private readonly BlockingCollection<Action> m_Queue = new BlockingCollection<Action>();
+        private readonly Thread m_Thread;
         private int m_Pending;
 
         private Dispatcher()
         {
-            new Thread(Loop) { Name = "UI", IsBackground = true }.Start();
+            m_Thread = new Thread(Loop) { Name = "UI", IsBackground = true };
+            m_Thread.Start();
         }
+
+        /// <summary>Whether the calling thread is the UI thread.</summary>
+        public bool CheckAccess() => Thread.CurrentThread == m_Thread;
 
         public void BeginInvoke(Action a)
         {

@@ -104,9 +104,10 @@ namespace Evnoren.App.Tests
             string home = Phone.NewHome(), movie = Path.Combine(home, "movie.mp4");
             File.WriteAllBytes(movie, new byte[100]);
             string o = Phone.Run($"s3eVideo Play {movie} 1 160 320 480 640 255; screen; wait 150; s3eVideo GetPosition; s3eVideo Pause; s3eVideo GetStatus; s3eVideo Resume; s3eVideo GetStatus; " +
-                $"s3eVideo SetVolume 51; s3eVideo GetVolume; s3eVideo SaveState; s3eVideo NotifyResize 768 1280; screen; s3eVideo Stop; s3eVideo GetStatus; screen; s3eVideo PlayJPEG {movie} 16 32 160 320; screen", home);
+                $"s3eVideo SetVolume 51; s3eVideo GetVolume; s3eVideo SaveState; s3eVideo NotifyResize 768 1280; screen; s3eVideo Play {movie} 1 0 0 160 160 255; screen; s3eVideo Stop; s3eVideo GetStatus; screen; s3eVideo PlayJPEG {movie} 16 32 160 320; screen", home);
             Phone.Shows(o, "s3eVideo.Play -> true", $"        VideoElement Playing file://{movie} 300x400 at 100,200", "s3eVideo.Pause -> true", "s3eVideo.GetStatus -> 2",
-                "s3eVideo.GetStatus -> 1", "s3eVideo.GetVolume -> 51", $"        VideoElement Playing file://{movie} 480x800", "s3eVideo.GetStatus -> 0",
+                "s3eVideo.GetStatus -> 1", "s3eVideo.GetVolume -> 51", $"        VideoElement Playing file://{movie} 480x800",
+                $"    DrawingSurfaceBackgroundGrid DrawingSurface 480x800\n      Canvas 480x800\n        VideoElement Playing file://{movie} 100x100\ns3eVideo.Stop -> true", "s3eVideo.GetStatus -> 0",
                 "    DrawingSurfaceBackgroundGrid DrawingSurface 480x800\ns3eVideo.PlayJPEG -> true", $"        Image file://{movie} 100x200 at 10,20");
             Assert.Matches("GetPosition -> [1-9][0-9]*\n", o);
         }
