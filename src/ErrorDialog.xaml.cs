@@ -30,7 +30,7 @@ namespace Evnoren.App
             if (m_tcs != null)
             {
                 m_popup.IsOpen = false;
-                m_tcs.SetResult(0);
+                m_tcs.SetResult((int)s3eErrorResultType.S3E_ERROR_RESULT_CONTINUE);
             }
         }
 
@@ -39,7 +39,7 @@ namespace Evnoren.App
             if (m_tcs != null)
             {
                 m_popup.IsOpen = false;
-                m_tcs.SetResult(1);
+                m_tcs.SetResult((int)s3eErrorResultType.S3E_ERROR_RESULT_STOP);
             }
         }
 
@@ -48,7 +48,7 @@ namespace Evnoren.App
             if (m_tcs != null)
             {
                 m_popup.IsOpen = false;
-                m_tcs.SetResult(2);
+                m_tcs.SetResult((int)s3eErrorResultType.S3E_ERROR_RESULT_IGNORE);
             }
         }
 

@@ -48,8 +48,6 @@ namespace Evnoren.App
 
         public int ShowAssertDialog(string msg, int dlgtype)
         {
-            // This initial value is always replaced by the dialog's result.
-            s3eErrorResultType result = s3eErrorResultType.S3E_ERROR_RESULT_IGNORE;
             TaskCompletionSource<int> tcs = new TaskCompletionSource<int>();
             m_Page.Dispatcher.BeginInvoke(() =>
             {
@@ -108,8 +106,7 @@ namespace Evnoren.App
                 // Wait for the callback handler to be called
             } while (!tcs.Task.Wait(10));
 
-            result = (s3eErrorResultType)tcs.Task.Result;
-            return (int)result;
+            return tcs.Task.Result;
         }
         #endregion IManagedS3EDebugAPI Members
     };

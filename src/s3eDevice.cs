@@ -40,18 +40,16 @@ namespace Evnoren.App
 		}
 
 		/// <summary>
-		/// 2 is the engine's quit event.
+		/// Closing is reported to the engine as its exit event.
 		/// </summary>
 		private void App_Closing(object sender, ClosingEventArgs e)
 		{
-			//S3E_DEVICE_QUIT = 2
-			m_Native.FireCallback(2, 0);
+			m_Native.FireCallback((int)s3eDeviceCallback.S3E_DEVICE_EXIT, 0);
 		}
 
 		private void DeviceStatus_PowerSourceChanged(object sender, EventArgs e)
 		{
-			//S3E_DEVICE_CHARGING = 20
-			m_Native.FireCallback(20, Convert.ToInt32(DeviceStatus.PowerSource == PowerSource.External));
+			m_Native.FireCallback((int)s3eDeviceCallback.S3E_DEVICE_MAINS_POWER_CHANGED, Convert.ToInt32(DeviceStatus.PowerSource == PowerSource.External));
 		}
 
 		void DeviceNetworkInformation_NetworkAvailabilityChanged(object sender, NetworkNotificationEventArgs e)
@@ -70,29 +68,24 @@ namespace Evnoren.App
 
 			switch (id)
 			{
-				case 0:
-					// 0 = S3E_DEVICE_OS
+				case (int)s3eDeviceProperty.S3E_DEVICE_OS:
 					return "WP8";
 
-				case 2:
-					//2 = S3E_DEVICE_NAME
+				case (int)s3eDeviceProperty.S3E_DEVICE_ID:
 					return DeviceStatus.DeviceName;
 
-				case 13:
-					//13 = OS version
+				case (int)s3eDeviceProperty.S3E_DEVICE_OS_VERSION:
 					return "Windows Phone " + Environment.OSVersion.Version.ToString();
 
-				case 20:
-					//20 = sNative lan code
+				case (int)s3eDeviceProperty.S3E_DEVICE_LOCALE:
 					return CultureInfo.CurrentCulture.Name;
 
-				case 25:
+				case (int)s3eDeviceProperty.S3E_DEVICE_UNIQUE_ID:
 					dId = (byte[])DeviceExtendedProperties.GetValue("DeviceUniqueId");
 					// Formats the id bytes as dash-separated hex pairs.
 					return BitConverter.ToString(dId);
 
-				case 31:
-					//31 = S3E_DEVICE_PLATFORM_ID 
+				case (int)s3eDeviceProperty.S3E_DEVICE_TIMEZONE:
 					return "TODO";
 				
 				default:
@@ -104,21 +97,21 @@ namespace Evnoren.App
 		{
 			switch (id)
 			{
-				case 29: // iRAM - puts in kilos
+				case (int)s3eDeviceProperty.S3E_DEVICE_MEM_TOTAL:
 					// Total memory converted from bytes to kilobytes.
 					return (int)(DeviceStatus.DeviceTotalMemory/1024);
 
-				case 30: // iVRAM
+				case (int)s3eDeviceProperty.S3E_DEVICE_MEM_FREE:
 					// Memory still available to the app before its limit, in kilobytes.
 					return (int)((DeviceStatus.ApplicationMemoryUsageLimit - DeviceStatus.ApplicationCurrentMemoryUsage)/1024);
 
-				case 28: // S3E_DEVICE_NUM_CPU_CORES
+				case (int)s3eDeviceProperty.S3E_DEVICE_NUM_CPU_CORES:
 					return Environment.ProcessorCount;
 
-				case 12:
-					return Convert.ToInt32(DeviceStatus.PowerSource == PowerSource.External);  // iPSN
+				case (int)s3eDeviceProperty.S3E_DEVICE_MAINS_POWER:
+					return Convert.ToInt32(DeviceStatus.PowerSource == PowerSource.External);
 
-				case 13:  // iOS Version
+				case (int)s3eDeviceProperty.S3E_DEVICE_OS_VERSION:
 				{
 					// Major version in the high 16 bits, minor in the low: version 8.0 gives
 					// 0x80000.
@@ -126,7 +119,7 @@ namespace Evnoren.App
 					return v;
 				}
 
-				case 101:
+				case (int)s3eDeviceProperty.S3E_SOCKET_NETWORK_AVAILABLE:
 				{
 					if (DeviceNetworkInformation.IsNetworkAvailable)
 					{
@@ -135,15 +128,14 @@ namespace Evnoren.App
 					return 0;
 				}
 
-				case 102:
+				case (int)s3eDeviceProperty.S3E_SOCKET_NETWORK_TYPE:
 					// Get Network interface type
 					var netIfaceType = NetworkInterface.NetworkInterfaceType;
 
 					switch (netIfaceType)
 					{
 						case NetworkInterfaceType.None:
-							// S3E_DEVICE_INTERFACE_TYPE_NONE
-							return 0;
+							return (int)s3eNetworkType.S3E_NETWORK_TYPE_NONE;
 
 
 						// cell
@@ -154,53 +146,51 @@ namespace Evnoren.App
 							switch (m_NetSubType)
 							{
 								case NetworkInterfaceSubType.Cellular_1XRTT:
-									return 7;
+									return (int)s3eNetworkType.S3E_NETWORK_TYPE_CDMA2000;
 
 								case NetworkInterfaceSubType.Cellular_3G:
-									return 5;
+									return (int)s3eNetworkType.S3E_NETWORK_TYPE_UMTS;
 
 								case NetworkInterfaceSubType.Cellular_EDGE:
-									return 11;
+									return (int)s3eNetworkType.S3E_NETWORK_TYPE_EDGE;
 
 								case NetworkInterfaceSubType.Cellular_EHRPD:
-									return 15;
+									return (int)s3eNetworkType.S3E_NETWORK_TYPE_EHRPD;
 
 								case NetworkInterfaceSubType.Cellular_EVDO:
-									return 6;
+									return (int)s3eNetworkType.S3E_NETWORK_TYPE_EVDO;
 
 								case NetworkInterfaceSubType.Cellular_EVDV:
-									return 17;
+									return (int)s3eNetworkType.S3E_NETWORK_TYPE_EVDV;
 
 								case NetworkInterfaceSubType.Cellular_GPRS:
-									return 4;
+									return (int)s3eNetworkType.S3E_NETWORK_TYPE_GPRS;
 
 								case NetworkInterfaceSubType.Cellular_HSPA:
-									return 8;
+									return (int)s3eNetworkType.S3E_NETWORK_TYPE_HSDPA;
 
 								case NetworkInterfaceSubType.Cellular_LTE:
-									return 14;
+									return (int)s3eNetworkType.S3E_NETWORK_TYPE_LTE;
 
 								case NetworkInterfaceSubType.Desktop_PassThru:
-									return 2;
+									return (int)s3eNetworkType.S3E_NETWORK_TYPE_LAN;
 
 								case NetworkInterfaceSubType.WiFi:
-									return 3;
+									return (int)s3eNetworkType.S3E_NETWORK_TYPE_WLAN;
 
 								default:
-									return 1;
+									return (int)s3eNetworkType.S3E_NETWORK_TYPE_UNKNOWN;
 							}
 
 						case NetworkInterfaceType.Wireless80211: //WiFi
-							// S3E_DEVICE_INTERFACE_TYPE_WIFI
-							return 3;
+							return (int)s3eNetworkType.S3E_NETWORK_TYPE_WLAN;
 
 						case NetworkInterfaceType.Ethernet:
-							// S3E_DEVICE_INTERFACE_TYPE_LAN
-							return 2;
+							return (int)s3eNetworkType.S3E_NETWORK_TYPE_LAN;
 
 						case NetworkInterfaceType.Unknown:
 						default:
-							return 1;
+							return (int)s3eNetworkType.S3E_NETWORK_TYPE_UNKNOWN;
 					}
 
 

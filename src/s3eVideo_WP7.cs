@@ -352,7 +352,7 @@ namespace Evnoren.App
         {
             m_VideoVolume = value;
             if (media != null && media.Video != null)
-                media.Video.Volume = Math.Pow(m_VideoVolume, 0.36787944117144233);
+                media.Video.Volume = Math.Pow(m_VideoVolume, 1 / Math.E);
         }
 
         public void SaveState()
