@@ -277,9 +277,7 @@ namespace Evnoren.App
 
             catch (System.ArgumentException)
             {
-                // The result of this lookup is discarded; a duplicate name leaves the first
-                // registration in place and returns false.
-                GetNativeAPI<INativeS3EAPI>("s3eDebug");
+                // A duplicate name leaves the first registration in place and returns false.
                 return false;
             }
             return true;
@@ -295,7 +293,6 @@ namespace Evnoren.App
 
             catch (System.ArgumentException)
             {
-                GetNativeAPI<INativeS3EAPI>("s3eDebug");
                 return false;
             }
             return true;

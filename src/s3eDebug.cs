@@ -99,7 +99,6 @@ namespace Evnoren.App
             // F***ing S3E kills the Deployment thread when it quits,
             // so we need to wait to stay inside the call for the time
             // the dialog is on the screen
-            m_APIManager.GetNativeAPI<s3eDeviceNativeInterface>("s3eDevice");
             // Waits in 10 ms slices instead of one blocking Wait.
             do
             {

@@ -64,8 +64,6 @@ namespace Evnoren.App
 		/// </summary>
 		public string GetDevicePropertyString(int id)
 		{
-			byte[] dId;
-
 			switch (id)
 			{
 				case (int)s3eDeviceProperty.S3E_DEVICE_OS:
@@ -81,9 +79,8 @@ namespace Evnoren.App
 					return CultureInfo.CurrentCulture.Name;
 
 				case (int)s3eDeviceProperty.S3E_DEVICE_UNIQUE_ID:
-					dId = (byte[])DeviceExtendedProperties.GetValue("DeviceUniqueId");
 					// Formats the id bytes as dash-separated hex pairs.
-					return BitConverter.ToString(dId);
+					return BitConverter.ToString((byte[])DeviceExtendedProperties.GetValue("DeviceUniqueId"));
 
 				case (int)s3eDeviceProperty.S3E_DEVICE_TIMEZONE:
 					return "TODO";
@@ -115,8 +112,7 @@ namespace Evnoren.App
 				{
 					// Major version in the high 16 bits, minor in the low: version 8.0 gives
 					// 0x80000.
-					int v = (Environment.OSVersion.Version.Major << 16) | (Environment.OSVersion.Version.Minor);								
-					return v;
+					return (Environment.OSVersion.Version.Major << 16) | Environment.OSVersion.Version.Minor;
 				}
 
 				case (int)s3eDeviceProperty.S3E_SOCKET_NETWORK_AVAILABLE:
@@ -130,9 +126,7 @@ namespace Evnoren.App
 
 				case (int)s3eDeviceProperty.S3E_SOCKET_NETWORK_TYPE:
 					// Get Network interface type
-					var netIfaceType = NetworkInterface.NetworkInterfaceType;
-
-					switch (netIfaceType)
+					switch (NetworkInterface.NetworkInterfaceType)
 					{
 						case NetworkInterfaceType.None:
 							return (int)s3eNetworkType.S3E_NETWORK_TYPE_NONE;

@@ -527,18 +527,18 @@ namespace Evnoren.App
 			if ('0' <= ch && ch <= '9')
 			{
 				// Relies on s3eKey0..s3eKey9 being consecutive in the enum: '7' gives s3eKey0 + 7.
-				return s3eKeyEnum.s3eKey0 + (int)(ch - '0');
+				return s3eKeyEnum.s3eKey0 + (ch - '0');
 			}
 
 			if ('A' <= ch && ch <= 'Z')
 			{
-				return s3eKeyEnum.s3eKeyA + (int)(ch - 'A');
+				return s3eKeyEnum.s3eKeyA + (ch - 'A');
 			}
 
 			// Lower and upper case letters share one key code: 'c' and 'C' both give s3eKeyA + 2.
 			if ('a' <= ch && ch <= 'z')
 			{
-				return s3eKeyEnum.s3eKeyA + (int)(ch - 'a');
+				return s3eKeyEnum.s3eKeyA + (ch - 'a');
 			}
 
 			return s3eKeyEnum.s3eKeyFirst;

@@ -85,17 +85,17 @@ namespace Evnoren.App
 				// becomes 151.
 				int x = (int)(pt.X * m_Page.m_ScreenSize.m_Scale);
 				int y = (int)(pt.Y * m_Page.m_ScreenSize.m_Scale);
-				int ap = touchPoint.TouchDevice.Id;
+				int touchId = touchPoint.TouchDevice.Id;
 				switch (touchPoint.Action)
 				{
 					case TouchAction.Down:
-						m_Native.s3ePointerUpdate(ap, s3ePointerUpdateAction.S3E_POINTER_UPDATE_PRESSED, x, y);
+						m_Native.s3ePointerUpdate(touchId, s3ePointerUpdateAction.S3E_POINTER_UPDATE_PRESSED, x, y);
 						break;
 					case TouchAction.Up:
-						m_Native.s3ePointerUpdate(ap, s3ePointerUpdateAction.S3E_POINTER_UPDATE_RELEASED, x, y);
+						m_Native.s3ePointerUpdate(touchId, s3ePointerUpdateAction.S3E_POINTER_UPDATE_RELEASED, x, y);
 						break;
 					case TouchAction.Move:
-						m_Native.s3ePointerUpdate(ap, s3ePointerUpdateAction.S3E_POINTER_UPDATE_MOTION, x, y);
+						m_Native.s3ePointerUpdate(touchId, s3ePointerUpdateAction.S3E_POINTER_UPDATE_MOTION, x, y);
 						break;
 				}
 			}

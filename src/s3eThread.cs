@@ -62,12 +62,10 @@ namespace Evnoren.App
                 {
                     if (!async)
                     {
-                        tcs.SetResult(Convert.ToInt32(1));
+                        tcs.SetResult(1);
                     }
                 }
             });
-
-            s3eDeviceNativeInterface deviceNative = m_APIManager.GetNativeAPI<s3eDeviceNativeInterface>("s3eDevice");
 
             if (!async)
             {

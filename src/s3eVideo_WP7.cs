@@ -211,7 +211,7 @@ namespace Evnoren.App
             else
             {  
                 repeat--;
-                repeatVideo = (repeat!=0)?true:false;
+                repeatVideo = repeat != 0;
             }
 
             if (repeatVideo)
